@@ -56,9 +56,9 @@ public partial class EnemySpawner : Node2D
 				var globalpos = GetNode<player>("%Player").GlobalPosition+epos;
 				Navpos.GlobalPosition = globalpos;
 				nav.TargetPosition = Globals.Player.GlobalPosition;
-				// Cell size of 16 pixels is assumed; the int cast truncates toward zero, so
-				// negative coordinates map to the wrong cell.
-				var cellenemy = new Vector2I((int)(globalpos.X/16),(int)(globalpos.Y/16));
+				// Cell size of 16 pixels is assumed; the floor maps negative coordinates to their
+				// cell, as the cells lie.
+				var cellenemy = new Vector2I((int)Math.Floor(globalpos.X/16),(int)Math.Floor(globalpos.Y/16));
 				var celldata = tilemap.GetCellTileData(-1,cellenemy);
 				// Reject spots with no nav tile or whose path to the player exceeds 300, keeping
 				// spawns reachable.

@@ -62,8 +62,8 @@ public partial class Hurtbox : Area2D
 		HT.GlobalPosition = GlobalPosition + new Vector2(0f, -20f);
 		CurrentScene.AddChild(HT);
 		EmitSignal(SignalName.HurtboxDamaged, AD.Damage);
-		// There is no guard once health is at or below zero, so every later hit emits destroyed
-		// again and adds Score again.
-		if (MaxHealth <= 0) EmitSignal(SignalName.HurtboxDestroyed, ParticleColor);
+		// Only the hit that brings health to zero or below destroys: later hits in the same frame,
+		// before the enemy is freed, must not add Score again.
+		if (MaxHealth <= 0 && MaxHealth + AD.Damage > 0) EmitSignal(SignalName.HurtboxDestroyed, ParticleColor);
 	}
 }

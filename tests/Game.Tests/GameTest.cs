@@ -57,3 +57,10 @@ public abstract class GameTest : IDisposable
 		File.Delete(Path.Combine(UserDir, "scoreboard.save"));
 	}
 }
+
+/// <summary>Floats equal to four places.</summary>
+public class Near : System.Collections.Generic.IEqualityComparer<float>
+{
+	public bool Equals(float a, float b) => System.Math.Abs(a - b) < 1e-4;
+	public int GetHashCode(float value) => 0;
+}

@@ -156,6 +156,8 @@ public partial class UpgradeTrigger : Node
 
         var action = UpgradeActions[upgradeType];
         action.Action.Invoke(player);
+        // Recorded for SpawnUpgrade's limit check.
+        player.Upgrades.Add(upgradeType);
         // Requires the current scene to have a direct child named "Hud" of type HUD.
         Instance.GetTree().CurrentScene.GetNode<HUD>("Hud").PlayTitle(action.Title);
     }
