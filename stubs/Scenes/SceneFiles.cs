@@ -92,7 +92,12 @@ public static class SceneFiles
 	private static void Shape(Node parent, float radius) =>
 		parent.Add("CollisionShape2D", new CollisionShape2D { Shape = new CircleShape2D { Radius = radius } });
 
-	private static AudioStream Sound(string name) => GD.Load<AudioStream>($"res://assets/sounds/{name}.wav");
+	private static AudioStream Sound(string name)
+	{
+		var sound = GD.Load<AudioStream>($"res://assets/sounds/{name}.wav");
+		sound.Length = 0.5;
+		return sound;
+	}
 
 	private static Button Button(Node parent, string name, Action onPressed)
 	{

@@ -39,7 +39,7 @@ public abstract class GameTest : IDisposable
 		for (int i = 0; i < count; i++) Tree.Step(delta);
 	}
 
-	protected static T Spawn<T>(string path, float x, float y) where T : Node2D
+	protected static T Spawn<T>(string path, float x, float y) where T : CanvasItem
 	{
 		var node = GD.Load<PackedScene>(path).Instantiate<T>();
 		node.GlobalPosition = new Vector2(x, y);
@@ -58,9 +58,15 @@ public abstract class GameTest : IDisposable
 	}
 }
 
-/// <summary>Floats equal to four places.</summary>
-public class Near : System.Collections.Generic.IEqualityComparer<float>
+/// <summary>Floats equal within a tolerance.</summary>
+public class Near(float tolerance = 1e-4f) : System.Collections.Generic.IEqualityComparer<float>
 {
-	public bool Equals(float a, float b) => System.Math.Abs(a - b) < 1e-4;
+	public bool Equals(float a, float b) => System.Math.Abs(a - b) < tolerance;
 	public int GetHashCode(float value) => 0;
+}
+
+public class NearPair(float tolerance = 1e-3f) : System.Collections.Generic.IEqualityComparer<(float, float)>
+{
+	public bool Equals((float, float) a, (float, float) b) => new Near(tolerance).Equals(a.Item1, b.Item1) && new Near(tolerance).Equals(a.Item2, b.Item2);
+	public int GetHashCode((float, float) value) => 0;
 }
