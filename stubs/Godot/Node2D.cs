@@ -133,9 +133,11 @@ namespace Godot
 
 	internal static class Physics
 	{
-		/// <summary>Each area checks every other collision object; overlaps begin and end with signals.</summary>
+		/// <summary>Each area checks every other collision object, with the shapes as the frame's
+		/// physics step found them; overlaps begin and end with signals.</summary>
 		internal static void Update(List<CollisionObject2D> objects)
 		{
+			var circles = objects.ToDictionary(o => o, o => o.Circle());
 			foreach (var area in objects.OfType<Area2D>())
 			{
 				if (!area.IsInsideTree()) continue;
@@ -143,19 +145,15 @@ namespace Godot
 				foreach (var other in objects)
 				{
 					if (other == area || !other.IsInsideTree() || !area.IsInsideTree()) continue;
-					bool overlapping = Overlap(area, other);
+					bool overlapping = (area.CollisionMask & other.CollisionLayer) != 0 && Overlap(circles[area], circles[other]);
 					if (overlapping && !area.overlaps.Contains(other)) area.Begin(other);
 					else if (!overlapping && area.overlaps.Contains(other)) area.End(other);
 				}
 			}
 		}
 
-		private static bool Overlap(Area2D area, CollisionObject2D other)
-		{
-			if ((area.CollisionMask & other.CollisionLayer) == 0) return false;
-			if (area.Circle() is not { } a || other.Circle() is not { } b) return false;
-			return a.Center.DistanceTo(b.Center) < a.Radius + b.Radius;
-		}
+		private static bool Overlap((Vector2 Center, float Radius)? first, (Vector2 Center, float Radius)? second) =>
+			first is { } a && second is { } b && a.Center.DistanceTo(b.Center) < a.Radius + b.Radius;
 
 		internal static float SegmentDistance(Vector2 point, Vector2 a, Vector2 b)
 		{
