@@ -17,11 +17,9 @@ namespace Godot
 
 		public static implicit operator Variant(bool from) => new(from);
 		public static implicit operator Variant(int from) => new(from);
-		public static implicit operator Variant(float from) => new(from);
 		public static implicit operator Variant(double from) => new(from);
 		public static implicit operator Variant(string from) => new(from);
 		public static implicit operator Variant(Color from) => new(from);
-		public static implicit operator Variant(Vector2 from) => new(from);
 		public static implicit operator Variant(GodotObject from) => new(from);
 		public static implicit operator Variant(Collections.Dictionary from) => new(from);
 
