@@ -29,7 +29,6 @@ public class EnemyTests : GameTest
 		Frames(1);
 	}
 
-
 	private static Label Title => Tree.CurrentScene.GetNode<Label>("Hud/Title");
 
 	[Fact]
