@@ -138,14 +138,13 @@ namespace Godot
 			return node;
 		}
 
-		/// <summary>The root of the scene this node was built in: its nearest instanced ancestor.</summary>
+		/// <summary>The root of the scene this node was built in: its nearest instanced ancestor, else
+		/// the top of its tree.</summary>
 		private Node SceneRoot()
 		{
-			var root = this;
 			for (var n = parent; n != null; n = n.parent)
-				if (n.SceneFilePath != "") return n;
-			while (root.parent != null) root = root.parent;
-			return root;
+				if (n.SceneFilePath != "" || n.parent == null) return n;
+			return this;
 		}
 
 		/// <summary>This node and all below it, in tree order.</summary>
