@@ -246,7 +246,7 @@ public static class SceneFiles
 		enemy.Add("NavigationAgent2D", new NavigationAgent2D());
 		enemy.Add("Sprite2D", new Sprite2D());
 		if (enemy is not global::Orange) enemy.Add("RayCast2D", new RayCast2D());
-		Shape(enemy, 8);
+		Shape(enemy, 10);
 		var hurtbox = enemy.Add("Hurtbox", new Hurtbox { MaxHealth = health, Score = score, ParticleColor = color, HurtText = GD.Load<PackedScene>(HurtText) });
 		hurtbox.Add("HitboxSound", new AudioStreamPlayer2D { Stream = Sound("hit") });
 		Shape(hurtbox, 10);

@@ -142,6 +142,21 @@ public class CombatTests : GameTest
 	}
 
 	[Fact]
+	public void RocketThatKillsAnEnemyExplodesWhereItStood()
+	{
+		Open(Base);
+		Hold("RPG");
+		Player.RPGAttackSpeed = 0.05f;
+		var peppers = new[] { Spawn<Node2D>(Pepper, 0, -120), Spawn<Node2D>(Pepper, 24, -120) };
+		Input.WarpMouse(new Vector2(0, -400));
+		ShootOnce(100);
+		var rocket = Assert.Single(All<RPGBullet>());
+		Frames(30);
+		Assert.All(peppers, pepper => Assert.False(pepper.IsInsideTree()));
+		Assert.InRange(rocket.GlobalPosition.Y, -125, -95);
+	}
+
+	[Fact]
 	public void RocketBlastHurtsThePlayerUnlessImmune()
 	{
 		foreach (var selfDamage in new[] { true, false })
