@@ -21,9 +21,10 @@ while (!tree.QuitRequested && (line = Console.ReadLine()) != null)
 			case "press": Input.ActionPress(words[1]); break;
 			case "release": Input.ActionRelease(words[1]); break;
 			case "mouse": Input.WarpMouse(new Vector2(Number(words[1]), Number(words[2]))); break;
-			case "click": tree.CurrentScene.GetNode<Button>(words[1]).EmitSignal("pressed"); break;
+			case "click": tree.CurrentScene.GetNode<Button>(words[1]).EmitSignal("pressed"); tree.Step(1.0 / 60); break;
 			case "type": tree.CurrentScene.GetNode<LineEdit>(words[1]).Text = words.Length > 2 ? words[2] : ""; break;
 			case "wait": Wait(Number(words[1])); break;
+			case "joypad": Input.ConnectedJoypads.Add(Input.ConnectedJoypads.Count); break;
 			case "show": Show(tree.CurrentScene, 0); break;
 			default: Console.WriteLine($"unknown command: {words[0]}"); break;
 		}
