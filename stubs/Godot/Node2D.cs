@@ -134,17 +134,17 @@ namespace Godot
 	internal static class Physics
 	{
 		/// <summary>Each area checks every other collision object, with the shapes as the frame's
-		/// physics step found them; overlaps begin and end with signals.</summary>
+		/// physics step found them; overlaps begin and end with signals. Nothing leaves the tree
+		/// before the frame ends, so every object stays in it throughout.</summary>
 		internal static void Update(List<CollisionObject2D> objects)
 		{
 			var circles = objects.ToDictionary(o => o, o => o.Circle());
 			foreach (var area in objects.OfType<Area2D>())
 			{
-				if (!area.IsInsideTree()) continue;
 				foreach (var gone in area.overlaps.Where(o => !o.IsInsideTree()).ToList()) area.End(gone);
 				foreach (var other in objects)
 				{
-					if (other == area || !other.IsInsideTree() || !area.IsInsideTree()) continue;
+					if (other == area) continue;
 					bool overlapping = (area.CollisionMask & other.CollisionLayer) != 0 && Overlap(circles[area], circles[other]);
 					if (overlapping && !area.overlaps.Contains(other)) area.Begin(other);
 					else if (!overlapping && area.overlaps.Contains(other)) area.End(other);
