@@ -19,13 +19,13 @@ public partial class Hurtbox : Area2D
 	// Called when the node enters the scene tree for the first time.
 	public override void _Ready()
 	{
-		// MaxMaxHealth keeps the unscaled exported value, so it is not affected by the difficulty
-		// multiplier applied below.
-		MaxMaxHealth = MaxHealth;
 		HurtboxDestroyed += c => Globals.Score += Score;
 		// MaxHealth is used as current health from here on. The cast truncates, so with 1 and a
 		// multiplier of 0.5 it becomes 0.
 		MaxHealth = (int)(MaxHealth * Globals.EnemyHealthMultiplier);
+		// MaxMaxHealth keeps the starting health with the difficulty multiplier applied, as the cap
+		// for healing.
+		MaxMaxHealth = MaxHealth;
 	}
 
 	public override void _Process(double delta)

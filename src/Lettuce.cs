@@ -37,7 +37,7 @@ public partial class Lettuce : CharacterBody2D
         
         // With no other enemies the target stays at its default and the agent keeps its initial
         // path.
-        if (enemies.Count > 0) nav.TargetPosition = ((Node2D)enemies[0]).GlobalPosition;
+        if (enemies.Count > 0) nav.TargetPosition = ((Node2D)enemies[enemies[0] == this && enemies.Count > 1 ? 1 : 0]).GlobalPosition;
       
         GetNode<Hurtbox>("Hurtbox").HurtboxDestroyed += onDestroyed;
     }
@@ -80,12 +80,12 @@ public partial class Lettuce : CharacterBody2D
 
         if (tick % 30 == 0)
         {
-            // The group is re-read because enemies are spawned and freed; the first member is
-            // followed, which may be this node itself.
+            // The group is re-read because enemies are spawned and freed; the first member other
+            // than this node itself is followed.
             enemies = GetTree().GetNodesInGroup("enemies");
             if (enemies.Count > 0)
             {
-                nav.TargetPosition = ((Node2D)enemies[0]).GlobalPosition;
+                nav.TargetPosition = ((Node2D)enemies[enemies[0] == this && enemies.Count > 1 ? 1 : 0]).GlobalPosition;
             }
         }
         tick++;

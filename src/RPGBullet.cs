@@ -24,10 +24,10 @@ public partial class RPGBullet : Area2D, Damaging
 
 	private void onHit(Node2D body)
 	{
-		if (body is not player) 
+		if (body is not player && !GetNode<Timer>("ExplosionTimer").IsStopped()) 
 		{
-			// Hitting anything other than the player explodes the rocket at once; stopping the
-			// timer keeps it from exploding a second time.
+			// Hitting anything other than the player explodes the rocket at once, unless it has
+			// exploded already; stopping the timer keeps it from exploding a second time.
 			_on_RPG_explosion_timer_timeout();
 			GetNode<Timer>("ExplosionTimer").Stop();
 		}

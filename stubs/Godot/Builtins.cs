@@ -25,6 +25,8 @@ namespace Godot
 
 		public void Stop() => running = false;
 
+		public bool IsStopped() => !running;
+
 		internal override void Entered()
 		{
 			if (Autostart && !running) Start();

@@ -127,7 +127,7 @@ public class CombatTests : GameTest
 		Open(Base);
 		Hold("RPG");
 		Player.RPGAttackSpeed = 0.05f;
-		var enemies = new[] { (0, -30), (0, -120), (40, -120), (0, -300) }.Select(p => Spawn<Node2D>(Lettuce, p.Item1, p.Item2)).ToArray();
+		var enemies = new[] { (0, -20), (0, -120), (40, -120), (0, -300) }.Select(p => Spawn<Node2D>(Lettuce, p.Item1, p.Item2)).ToArray();
 		foreach (var enemy in enemies) HurtboxOf(enemy).MaxHealth = 100;
 		Input.WarpMouse(new Vector2(0, -400));
 		ShootOnce(100);

@@ -113,6 +113,13 @@ public class EnemyTests : GameTest
 			Assert.Equal(elite.GlobalPosition, drop.GlobalPosition);
 			Assert.Equal($"res://assets/Upgrades/{UpgradeTrigger.GetIcon(left)}", drop.GetNode<Sprite2D>("FloatingItem").Texture.ResourcePath);
 		}
+		Open(Base);
+		foreach (var type in everyType.Where(t => t != UpgradeType.Medikit))
+			Player.Upgrades.AddRange(Enumerable.Repeat(type, UpgradeTrigger.GetLimit(type)));
+		var last = Enemy<Node2D>("Pepper", 0, -200, elite: true);
+		// With nothing left to take, the kill drops nothing and the game goes on.
+		Assert.True(System.Threading.Tasks.Task.Run(() => Kill(last)).Wait(5000));
+		Assert.Empty(All<Upgrade>());
 	}
 
 	private static float Off(Vector2 direction, Vector2 aim) => System.Math.Abs(direction.Normalized().Rotated(-aim.Angle()).Angle());
