@@ -118,7 +118,9 @@ public class EnemyTests : GameTest
 			Player.Upgrades.AddRange(Enumerable.Repeat(type, UpgradeTrigger.GetLimit(type)));
 		var last = Enemy<Node2D>("Pepper", 0, -200, elite: true);
 		// With nothing left to take, the kill drops nothing and the game goes on.
-		Assert.True(System.Threading.Tasks.Task.Run(() => Kill(last)).Wait(5000));
+		var kill = new Thread(() => Kill(last)) { IsBackground = true };
+		kill.Start();
+		Assert.True(kill.Join(5000));
 		Assert.Empty(All<Upgrade>());
 	}
 
