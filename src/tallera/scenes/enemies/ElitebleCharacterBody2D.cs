@@ -23,24 +23,26 @@ public partial class ElitebleCharacterBody2D : CharacterBody2D
     
     protected void SpawnUpgrade()
     {
-        // No upgrade drops when the roll below would reject every type.
         var player = Globals.Player;
-        if (Enum.GetValues<UpgradeType>().All(type => type == UpgradeType.Medikit && player.Health > player.MaxHealth * 0.6 || player.Upgrades.Count(u => u == type) >= UpgradeTrigger.GetLimit(type)))
+        // Rerolls a Medikit above 60% health, or any type the player already holds at its limit;
+        // && binds before ||.
+        bool Rerolled(UpgradeType type) => type == UpgradeType.Medikit && player.Health > player.MaxHealth * 0.6 || player.Upgrades.Count(u => u == type) >= UpgradeTrigger.GetLimit(type);
+        // No upgrade drops when the roll below would reject every type.
+        if (Enum.GetValues<UpgradeType>().All(Rerolled))
             return;
         var upgrade = (PackedScene)GD.Load("res://scenes/Upgrades/Upgrade.tscn");
         var upgradeInstanced = upgrade.Instantiate<Upgrade>();
         upgradeInstanced.GlobalPosition = GlobalPosition;
         
         UpgradeType randomUpgrade;
-        // Rerolls a Medikit above 60% health, or any type the player already holds at its limit;
-        // && binds before ||. The check above makes sure some type passes, so the loop ends.
+        // The check above makes sure some type passes, so the loop ends.
         do
         {
 	        // NextInt64(n) yields 0 to n-1, so the cast relies on enum values running from 0
 	        // without gaps.
 	        randomUpgrade = (UpgradeType)new Random().NextInt64(
 	                                              Enum.GetValues(typeof(UpgradeType)).Length);
-        } while (randomUpgrade == UpgradeType.Medikit && player.Health > player.MaxHealth * 0.6 || player.Upgrades.Count(u => u == randomUpgrade) >= UpgradeTrigger.GetLimit(randomUpgrade));
+        } while (Rerolled(randomUpgrade));
         upgradeInstanced.UpgradeType = randomUpgrade;
 
         var iconPath = UpgradeTrigger.GetIcon(randomUpgrade);
