@@ -24,7 +24,7 @@ public partial class Avocado : ElitebleCharacterBody2D
 		sprite = GetNode<Sprite2D>("Sprite2D");
 		rayCast2D = GetNode<RayCast2D>("RayCast2D");
 
-		nav.TargetPosition = ((Node2D)Globals.Player).GlobalPosition;
+		nav.TargetPosition = Globals.Player.GlobalPosition;
 
 		if (IsElite)
 		{
@@ -61,7 +61,7 @@ public partial class Avocado : ElitebleCharacterBody2D
 				lastShot = DateTime.Now;
 				var bd = (VomitBullet)bulletScene.Instantiate();
 				bd.GlobalPosition = GlobalPosition;
-				bd.Direc = (((Node2D)Globals.Player).GlobalPosition - GlobalPosition).Normalized();
+				bd.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
 				// Added to the scene, not this body, so bullets neither follow it nor die with it.
 				GetTree().CurrentScene.AddChild(bd);
 
@@ -70,7 +70,7 @@ public partial class Avocado : ElitebleCharacterBody2D
 					bd = (VomitBullet)bulletScene.Instantiate();
 					bd.GlobalPosition = GlobalPosition;
 					// Reversed aim, so the second shot flies away from the player.
-					bd.Direc = (((Node2D)Globals.Player).GlobalPosition - GlobalPosition).Normalized() * -1;
+					bd.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized() * -1;
 					GetTree().CurrentScene.AddChild(bd);
 				}
 			}
@@ -81,7 +81,7 @@ public partial class Avocado : ElitebleCharacterBody2D
 		// обновлять цель каждую 30 tick (половину секунды)
 		if (tick % 30 == 0)	
 		{
-			nav.TargetPosition = ((Node2D)Globals.Player).GlobalPosition;
+			nav.TargetPosition = Globals.Player.GlobalPosition;
 		}
 
 		tick++;
@@ -89,7 +89,7 @@ public partial class Avocado : ElitebleCharacterBody2D
 
 	private bool IsSightClear()
 	{
-		rayCast2D.TargetPosition = ToLocal(((Node2D)Globals.Player).GlobalPosition);
+		rayCast2D.TargetPosition = ToLocal(Globals.Player.GlobalPosition);
 		// Refresh now so the ray uses the target just set.
 		rayCast2D.ForceRaycastUpdate();
 		return !rayCast2D.IsColliding();

@@ -25,7 +25,7 @@ public partial class Eggplant : ElitebleCharacterBody2D
 		sprite = GetNode<Sprite2D>("Sprite2D");
 		rayCast2D = GetNode<RayCast2D>("RayCast2D");
 
-		nav.TargetPosition = ((Node2D)Globals.Player).GlobalPosition;
+		nav.TargetPosition = Globals.Player.GlobalPosition;
 
 		if (IsElite)
 		{
@@ -62,7 +62,7 @@ public partial class Eggplant : ElitebleCharacterBody2D
 				lastShot = DateTime.Now;
 				var bd = (EnemyBullet)bulletScene.Instantiate();
 				bd.GlobalPosition = GlobalPosition;
-				bd.Direc = (((Node2D)Globals.Player).GlobalPosition - GlobalPosition).Normalized();
+				bd.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
 				bd.speed = BulletSpeed;
 				// Spread lies in (-0.4, 0.4] radians, about ±23 degrees either side of the aim.
 				double jitter = 0.4 - new Random().NextDouble() * 0.8;
@@ -78,7 +78,7 @@ public partial class Eggplant : ElitebleCharacterBody2D
 		// обновлять цель каждую 30 tick (половину секунды)
 		if (tick % 30 == 0)	
 		{
-			nav.TargetPosition = ((Node2D)Globals.Player).GlobalPosition;
+			nav.TargetPosition = Globals.Player.GlobalPosition;
 		}
 
 		tick++;
@@ -86,7 +86,7 @@ public partial class Eggplant : ElitebleCharacterBody2D
 
 	private bool IsSightClear()
 	{
-		rayCast2D.TargetPosition = ToLocal(((Node2D)Globals.Player).GlobalPosition);
+		rayCast2D.TargetPosition = ToLocal(Globals.Player.GlobalPosition);
 		// Refresh now so the ray uses the new target this frame.
 		rayCast2D.ForceRaycastUpdate();
 		return !rayCast2D.IsColliding();

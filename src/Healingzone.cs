@@ -5,7 +5,7 @@ public partial class Healingzone : Area2D
 	public override void _Ready()
 	{
 		AreaEntered +=onAreaEntered;
-		Scale = new Vector2(1,1);
+		Scale = Vector2.One;
 		// The zone frees itself when the timer runs out.
 		GetNode<Timer>("Timer").Timeout +=onTimeout;
 		GetNode<Timer>("Timer").Start();

@@ -34,13 +34,13 @@ public partial class Minigun : Node2D
             schiesslicht.Position = lightpos;
             gunsprite.FlipH = false;
             // Facing left, the sprite is turned by pi so it is not drawn upside down.
-            gunsprite.Rotation = LineToMouse.Angle() - 3.1415927f;
+            gunsprite.Rotation = LineToMouse.Angle() - Mathf.Pi;
         }
         else
         {
             // Facing right, the flash is moved 16 pixels from its saved position to follow the
             // flipped sprite.
-            schiesslicht.Position = schiesslicht.Position with { X = lightpos[0] + 16 };
+            schiesslicht.Position = schiesslicht.Position with { X = lightpos.X + 16 };
             gunsprite.FlipH = true;
             gunsprite.Rotation = LineToMouse.Angle();
         }

@@ -39,7 +39,7 @@ public partial class RPGLauncher : Node2D
 			
 			// Facing right flips the sprite, so the flash light is moved 16 units along X to stay
 			// at the muzzle.
-			schiesslicht.Position = new Vector2(lightpos[0]+16, schiesslicht.Position.Y);
+			schiesslicht.Position = new Vector2(lightpos.X+16, schiesslicht.Position.Y);
 			gunsprite.FlipH = true;
 			gunsprite.Rotation = LineToMouse.Angle();
 		}

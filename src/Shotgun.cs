@@ -33,7 +33,7 @@ public partial class Shotgun : Node2D
 		{
 			// When flipped to face right, the flash moves 16 px to stay at the muzzle.
 			schiesslicht.Position = new Vector2 {
-				X = lightpos[0] + 16,
+				X = lightpos.X + 16,
 				Y = schiesslicht.Position.Y,
 			};
 			gunsprite.FlipH = true;

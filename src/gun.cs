@@ -33,7 +33,7 @@ public partial class gun : Node2D
 			gunsprite.Rotation = LineToMouse.Angle()-Mathf.Pi;
 		}else{
 			//right
-			schiesslicht.Position = schiesslicht.Position with {X = lightpos[0] + 16.0f};
+			schiesslicht.Position = schiesslicht.Position with {X = lightpos.X + 16.0f};
 			gunsprite.FlipH = true;
 			gunsprite.Rotation = LineToMouse.Angle();
 		}

@@ -11,9 +11,8 @@ public struct Vector2 : IEquatable<Vector2>
 	public Vector2(float x, float y) { X = x; Y = y; }
 
 	public static readonly Vector2 Zero = new(0, 0);
+	public static readonly Vector2 One = new(1, 1);
 	public static readonly Vector2 Up = new(0, -1);
-
-	public float this[int index] => index == 0 ? X : Y;
 
 	public float Length() => MathF.Sqrt(X * X + Y * Y);
 	public float DistanceTo(Vector2 to) => (to - this).Length();
