@@ -59,19 +59,19 @@ public partial class Avocado : ElitebleCharacterBody2D
 			if (lastShot + TimeSpan.FromSeconds(cooldown) < DateTime.Now)
 			{
 				lastShot = DateTime.Now;
-				var bd = (VomitBullet)bulletScene.Instantiate();
-				bd.GlobalPosition = GlobalPosition;
-				bd.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
+				var bullet = (VomitBullet)bulletScene.Instantiate();
+				bullet.GlobalPosition = GlobalPosition;
+				bullet.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
 				// Added to the scene, not this body, so bullets neither follow it nor die with it.
-				GetTree().CurrentScene.AddChild(bd);
+				GetTree().CurrentScene.AddChild(bullet);
 
 				if (IsElite)
 				{
-					bd = (VomitBullet)bulletScene.Instantiate();
-					bd.GlobalPosition = GlobalPosition;
+					bullet = (VomitBullet)bulletScene.Instantiate();
+					bullet.GlobalPosition = GlobalPosition;
 					// Reversed aim, so the second shot flies away from the player.
-					bd.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized() * -1;
-					GetTree().CurrentScene.AddChild(bd);
+					bullet.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized() * -1;
+					GetTree().CurrentScene.AddChild(bullet);
 				}
 			}
 		}

@@ -60,16 +60,16 @@ public partial class Eggplant : ElitebleCharacterBody2D
 			if (lastShot + TimeSpan.FromSeconds(cooldown) < DateTime.Now)
 			{
 				lastShot = DateTime.Now;
-				var bd = (EnemyBullet)bulletScene.Instantiate();
-				bd.GlobalPosition = GlobalPosition;
-				bd.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
-				bd.speed = BulletSpeed;
+				var bullet = (EnemyBullet)bulletScene.Instantiate();
+				bullet.GlobalPosition = GlobalPosition;
+				bullet.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
+				bullet.speed = BulletSpeed;
 				// Spread lies in (-0.4, 0.4] radians, about ±23 degrees either side of the aim.
 				double jitter = 0.4 - new Random().NextDouble() * 0.8;
-				bd.Direc = bd.Direc.Rotated((float)jitter);
+				bullet.Direc = bullet.Direc.Rotated((float)jitter);
 				// Added to the scene rather than this body, so bullets move independently and
 				// outlive it.
-				GetTree().CurrentScene.AddChild(bd);
+				GetTree().CurrentScene.AddChild(bullet);
 			}
 		}
 

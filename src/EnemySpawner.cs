@@ -28,9 +28,9 @@ public partial class EnemySpawner : Node2D
 
 	public void Timeout(){
 		updateWave();
-		var enemiescsv = GetTree().GetNodesInGroup("enemies");
+		var enemies = GetTree().GetNodesInGroup("enemies");
 		GD.Print(MaxEnemiesFix);
-		if(enemiescsv.Count < MaxEnemiesFix){
+		if(enemies.Count < MaxEnemiesFix){
 			int failedspawns = 0;
 			// EnemiesSpawned+1 spawns per wave; a rejected spot decrements i so it retries, capped
 			// by failedspawns at more than ten times EnemiesSpawned.

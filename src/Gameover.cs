@@ -12,8 +12,8 @@ public partial class Gameover : MarginContainer
 	{
 		if (Input.GetConnectedJoypads().Count != 0)
 		{
-			var playButton = GetNode<Button>("CenterContainer/VBoxContainer/Submit");
-			playButton.GrabFocus();
+			var submitButton = GetNode<Button>("CenterContainer/VBoxContainer/Submit");
+			submitButton.GrabFocus();
 		}
 
 		scoreLabel = GetNode<Label>("CenterContainer/VBoxContainer/Score");

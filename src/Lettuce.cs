@@ -71,9 +71,9 @@ public partial class Lettuce : CharacterBody2D
             lastShot = DateTime.Now;
             GetNode<GpuParticles2D>("GPUParticles2D").Emitting = true;
 
-            Node bulletInstance = GD.Load<PackedScene>("res://Healingzone.tscn").Instantiate();
+            Node healingZone = GD.Load<PackedScene>("res://Healingzone.tscn").Instantiate();
             // The zone is added as a child, so it moves with this enemy and is freed with it.
-            AddChild(bulletInstance);
+            AddChild(healingZone);
         }
 
         MoveAndSlide();

@@ -66,8 +66,8 @@ public partial class Pepper : ElitebleCharacterBody2D
 				Bullet.Direc = (Globals.Player.GlobalPosition - GlobalPosition).Normalized();
 				// The offset is uniform in [-0.2, 0.2] radians, which scatters each shot by up to
 				// about 11 degrees either side of the aimed line.
-				var RANDO = 0.2 - new Random().NextDouble() * 0.4;
-				Bullet.Direc = Bullet.Direc.Rotated((float)RANDO);
+				var jitter = 0.2 - new Random().NextDouble() * 0.4;
+				Bullet.Direc = Bullet.Direc.Rotated((float)jitter);
 				GetTree().CurrentScene.AddChild(Bullet);
 			}
 		}

@@ -5,7 +5,7 @@ using System;
 public partial class RPGLauncher : Node2D
 {
 	private DateTime LastShot = DateTime.Now;
-	private double Cooldown2 = 2;
+	private double Cooldown = 2;
 	[Export] public PackedScene BulletScene;
 	private RPGBullet Bullet;
 	private Vector2 LineToMouse;
@@ -50,7 +50,7 @@ public partial class RPGLauncher : Node2D
 		}
 		// The cooldown is 2 s times the attack-speed factor, so a factor of 0.5 gives one shot per
 		// second.
-		if (InputUtils.IsShooting() && DateTime.Now - LastShot > TimeSpan.FromSeconds(Cooldown2*Globals.Player.RPGAttackSpeed))
+		if (InputUtils.IsShooting() && DateTime.Now - LastShot > TimeSpan.FromSeconds(Cooldown*Globals.Player.RPGAttackSpeed))
 		{
 			LastShot = DateTime.Now;
 			schiesslicht.Enabled = true;
