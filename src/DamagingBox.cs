@@ -13,13 +13,13 @@ public partial class DamagingBox : Area2D {
 	}
 
 	public void AreaEntered(Area2D area) {
-		if (area.GetParent() is player player) {
+		if (area.GetParent() is player) {
 			isColliding = true;
 		}
 	}
 
 	public void AreaExited(Area2D area) {
-		if (area.GetParent() is player player) {
+		if (area.GetParent() is player) {
 			isColliding = false;
 		}
 	}

@@ -6,9 +6,8 @@ public static class Node2DExtensions
 		var particleInstance = (DeathParticles)GD.Load<PackedScene>("res://scenes/DeathParticles.tscn").Instantiate();
 		particleInstance.GlobalPosition = node.GlobalPosition;
 		particleInstance.ProcessMaterial.Set("color", particleColor);
-		var currentScene = node.GetTree().CurrentScene;
 		// Parented to the current scene, not the node, so the burst outlives the freed node.
-		currentScene.AddChild(particleInstance);
+		node.GetTree().CurrentScene.AddChild(particleInstance);
 		node.QueueFree();
 	}
 }

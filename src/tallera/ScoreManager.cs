@@ -28,13 +28,9 @@ public class ScoreManager
 			return;
 		}
 
-		var data = json.Data;
-
-		foreach (var kv in data.AsGodotDictionary())
+		foreach (var kv in json.Data.AsGodotDictionary())
 		{
-			var key = kv.Key;
-			var value = kv.Value;
-			ScoreBoard.Add(key.AsString(), value.AsInt32());
+			ScoreBoard.Add(kv.Key.AsString(), kv.Value.AsInt32());
 		}
 	}
 
